@@ -174,10 +174,7 @@ public class AParameter
 
     public override int GetHashCode()
     {
-        // Mixes in fields that Equals ignores, so two equal parameters with different content can
-        // hash differently; this breaks dictionary and set lookups. A null Id, Suffix or Prefix
-        // throws here.
-        return this.Id.GetHashCode() ^ this.Name.GetHashCode() ^ (this.Content != null ? this.Content.GetHashCode() : 0) ^ this.Visibility.GetHashCode() ^ this.ParamType.GetHashCode() ^ this.Suffix.GetHashCode() ^ this.Prefix.GetHashCode() ^ this.IsDirector.GetHashCode();
+        return this.Id.GetHashCode();
     }
 }
 
@@ -268,9 +265,7 @@ public class AStep
 
     public override int GetHashCode()
     {
-        // Includes ParameterManager, which Equals does not compare, so hashing can disagree with
-        // equality.
-        return this.Id.GetHashCode() ^ this.ParameterManager.GetHashCode();
+        return this.Id.GetHashCode();
     }
 }
 
@@ -377,6 +372,6 @@ public class ASubmodule
 
     public override int GetHashCode()
     {
-        return this.Id.GetHashCode() ^ this.Name.GetHashCode() ^ this.ParameterManager.GetHashCode();
+        return this.Id.GetHashCode();
     }
 }
