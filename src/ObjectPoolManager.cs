@@ -44,7 +44,7 @@ public class ObjectPoolManager : MonoBehaviour
         // An unknown tag logs a warning and returns null; callers must handle null.
         if (!poolDictionary.ContainsKey(tag))
         {
-            Debug.LogWarning("Pool with tag " + tag + "doesn't exist.");
+            Debug.LogWarning("Pool with tag " + tag + " doesn't exist.");
             return null;
         }
 
