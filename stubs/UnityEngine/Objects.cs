@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
@@ -36,12 +37,8 @@ namespace UnityEngine
             Engine.Copy(original, position, rotation);
         public static void Destroy(Object obj) => Engine.Destroy(obj);
         public static void DontDestroyOnLoad(Object target) => Engine.Keep(target);
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            foreach (Component c in Engine.Components(active: true))
-                if (c is T found) return found;
-            return null;
-        }
+        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
+        public static T[] FindObjectsOfType<T>() where T : Object => Engine.Components(active: true).OfType<T>().ToArray();
 
         // Registers code page 1252, which Unity's runtime has, for any script that uses the engine.
         [ModuleInitializer]
