@@ -17,7 +17,7 @@ public class Scene
     public Animator Avatar;
     public SteamVR_Action_Boolean Selection = new SteamVR_Action_Boolean();
     public GameObject Popup, Feedback, DebutText, FinText, InvalidZoneText, Center;
-    public GameObject[] Pools, Lines;
+    public GameObject[] Pools, Lines, Indicators;
     public Image[] Panels, Dials;
     public GameObject[] PainMarkers;
     public Text[] Amplitudes, Thresholds;
@@ -208,11 +208,12 @@ public class Scene
         Set(GameManager, "finEffect", finEffect);
         Set(GameManager, "finText", FinText);
         Set(GameManager, "actionText", Child("ActionText", null, active: false));
-        foreach (string name in indicatorNames)
+        Indicators = new GameObject[indicatorNames.Length];
+        for (int i = 0; i < indicatorNames.Length; i++)
         {
-            GameObject indicator = Child(name, indicators.transform, active: false);
-            indicator.AddComponent<Image>();
-            Set(GameManager, name, indicator);
+            Indicators[i] = Child(indicatorNames[i], indicators.transform, active: false);
+            Indicators[i].AddComponent<Image>();
+            Set(GameManager, indicatorNames[i], Indicators[i]);
         }
         Set(GameManager, "inclinaisonPanelColor", Html("#3C8CB4"));
         Set(GameManager, "inclinaisonCircleBackgroundColor", Html("#165A78"));

@@ -59,7 +59,8 @@ public class Session
                     if (refused != null) return refused + Environment.NewLine;
                     break;
                 case "wait":
-                    Frames((int)Math.Round(float.Parse(rest, CultureInfo.InvariantCulture) / 0.02f));
+                    float end = Time.time + float.Parse(rest, CultureInfo.InvariantCulture);
+                    while (Time.time < end - 1e-4f && !Engine.HasQuit) Engine.Frame();
                     return Report();
                 default:
                     return Usage();
@@ -132,11 +133,13 @@ public class Session
         {
             if (!sc.Panels[i].gameObject.activeInHierarchy) continue;
             string dial = "dial " + (i == 0 ? "D" : "G") + " " + sc.Dials[i].fillAmount.ToString("0.000", CultureInfo.InvariantCulture);
+            if (sc.Dials[i].color == new Color(0x16 / 255f, 0x5A / 255f, 0x78 / 255f)) dial += " recoloured";
             if (sc.Panels[i].color == new Color(0xAD / 255f, 0xAD / 255f, 0xAD / 255f)) dial += " greyed";
             if (sc.PainMarkers[i].activeInHierarchy)
                 dial += " pain marker " + Signed(sc.PainMarkers[i].transform.eulerAngles.z).ToString("0.0", CultureInfo.InvariantCulture);
             parts.Add(dial);
         }
+        foreach (GameObject indicator in sc.Indicators.Where(i => i.activeInHierarchy)) parts.Add(indicator.name.Replace('_', ' '));
         if (sc.FinText.activeInHierarchy) parts.Add("end text");
         int effects = UnityEngine.Object.FindObjectsOfType<CFX_AutoDestructShuriken>().Count(e => e.name == "FinEffect(Clone)");
         if (effects > 0) parts.Add(effects + " end effect" + (effects > 1 ? "s" : ""));

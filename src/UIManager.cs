@@ -100,12 +100,12 @@ public class UIManager : MonoBehaviour {
         StartCoroutine(Wait(3f));
     }
     /// <summary>
-    /// Does not set popupIsShown, so right after Start the popup is visible while the flag is still
-    /// false, and the first DisplayCalibrationPopUp call shows it again instead of hiding it.
+    /// Shows the calibration popup and tints its button, with popupIsShown tracking the state.
     /// </summary>
     public void activerPopUp() {
         popup.SetActive(true);
         CalibrationPopUpButton.gameObject.GetComponent<Image>().color = highlightColor;
+        popupIsShown = true;
     }
     public void deactivatePopup() {
         if(popup.activeSelf) {

@@ -35,7 +35,7 @@ namespace UnityEngine
             building = quitting = HasQuit = false;
             sceneToLoad = null;
             SceneManagement.SceneManager.activeIndex = 0;
-            Time.time = Time.deltaTime = 0f;
+            Time.time = Time.deltaTime = Time.captureDeltaTime = 0f;
             Time.frameCount = 0;
             Input.Clear();
         }
@@ -348,9 +348,9 @@ namespace UnityEngine
 
         // Each frame, every pair of colliders of active objects in which one is a trigger and one
         // belongs to a Rigidbody, and whose boxes overlap, gets OnTriggerEnter, then OnTriggerStay
-        // while they overlap, then OnTriggerExit when they part. A pair that stops qualifying in
-        // another way (deactivated, destroyed, no longer a trigger) is dropped without a message,
-        // as Unity does.
+        // while they overlap, then OnTriggerExit when they part or neither is a trigger any more.
+        // A pair one of whose objects is deactivated or destroyed is dropped without a message, as
+        // Unity does.
         static void Physics()
         {
             List<Collider> colliders = Components(active: true).OfType<Collider>().Where(c => c.live).ToList();
@@ -366,7 +366,7 @@ namespace UnityEngine
             HashSet<(Collider, Collider)> before = touching;
             touching = now;
             foreach ((Collider a, Collider b) in before)
-                if (!now.Contains((a, b)) && a.live && b.live && (a.isTrigger || b.isTrigger))
+                if (!now.Contains((a, b)) && a.live && b.live)
                     Trigger("OnTriggerExit", a, b);
             foreach ((Collider a, Collider b) in now)
                 if (!before.Contains((a, b))) Trigger("OnTriggerEnter", a, b);
