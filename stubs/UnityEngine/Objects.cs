@@ -27,7 +27,6 @@ namespace UnityEngine
             return aNull || bNull ? aNull && bNull : ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => o != null;
         public override bool Equals(object other) => ReferenceEquals(this, other);
         public override int GetHashCode() => id;
         public override string ToString() => name;
@@ -50,8 +49,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfValue = true;
         internal bool asset, kept;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name)
         {
