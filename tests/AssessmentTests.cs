@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -11,6 +12,8 @@ public class AssessmentTests : IDisposable
 {
     readonly Session session = Session.Start();
     Scene Scene => session.Scene;
+
+    public AssessmentTests() => CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = CultureInfo.InvariantCulture;
 
     public void Dispose() => LocalizationManager.CurrentLanguage = null;
 
