@@ -69,11 +69,10 @@ namespace UnityEngine
             Time.deltaTime = Time.captureDeltaTime > 0f ? Time.captureDeltaTime : 0.02f;
             Time.time += Time.deltaTime;
 
-            List<MonoBehaviour> scripts = Components(active: true).OfType<MonoBehaviour>().ToList();
-            foreach (MonoBehaviour b in scripts)
+            foreach (MonoBehaviour b in Scripts())
                 if (b.live && !b.started) { b.started = true; Send(b, "Start"); }
             Physics();
-            foreach (MonoBehaviour b in Components(active: true).OfType<MonoBehaviour>().ToList())
+            foreach (MonoBehaviour b in Scripts())
                 if (b.live && b.started) Send(b, "Update");
             foreach (Routine r in routines.ToArray())
                 if (r.owner.live && Time.frameCount >= r.frame && Time.time >= r.time) Step(r);
@@ -94,6 +93,8 @@ namespace UnityEngine
 
         internal static IEnumerable<Component> Components(bool active) =>
             Objects(active).SelectMany(go => go.components.ToArray()).Where(c => !c.destroyed);
+
+        static List<MonoBehaviour> Scripts() => Components(active: true).OfType<MonoBehaviour>().ToList();
 
         static bool IsLive(GameObject go)
         {
@@ -306,7 +307,7 @@ namespace UnityEngine
             }
             if (quitting)
             {
-                foreach (MonoBehaviour b in Components(active: true).OfType<MonoBehaviour>().ToList())
+                foreach (MonoBehaviour b in Scripts())
                     if (b.live) Send(b, "OnApplicationQuit");
                 HasQuit = true;
             }
