@@ -13,7 +13,6 @@ public class Scene
     public ObjectManager ObjectManager;
     public UIManager UIManager;
     public ViseurController Sight;
-    public QuitManager QuitManager;
     public Animator Avatar;
     public SteamVR_Action_Boolean Selection = new SteamVR_Action_Boolean();
     public GameObject Popup, Feedback, DebutText, FinText, InvalidZoneText, Center;
@@ -24,8 +23,8 @@ public class Scene
     public Text Step, Udi;
     public Toggle Automatic;
     public Button[] Buttons;
-    public Material PainMaterial, FrozenLine;
-    public Color Valid = new Color(0.2f, 0.8f, 0.2f), Invalid = new Color(0.8f, 0.2f, 0.2f);
+    public Material FrozenLine;
+    static readonly Color Valid = new Color(0.2f, 0.8f, 0.2f), Invalid = new Color(0.8f, 0.2f, 0.2f);
 
     public static readonly string[] Movements = { "Rotation D", "Rotation G", "Extension", "Flexion", "Inclinaison D", "Inclinaison G" };
     static readonly string[] VariableNames = { "RotationD", "RotationG", "Extension", "Flexion", "InclinaisonD", "InclinaisonG" };
@@ -127,20 +126,20 @@ public class Scene
         GameObject sample = Engine.Asset("Sample");
         sample.transform.localScale = new Vector3(0.05f, 0.05f, 0.05f);
         Material sampleMaterial = Material("Sample", Color.white);
-        PainMaterial = Material("PainThreshold", new Color(0.9f, 0.1f, 0.1f));
+        Material painMaterial = Material("PainThreshold", new Color(0.9f, 0.1f, 0.1f));
         sample.AddComponent<MeshRenderer>().material = sampleMaterial;
         sample.AddComponent<BoxCollider>().isTrigger = true;
         ObjectPropController target = sample.AddComponent<ObjectPropController>();
         target.defaultColor = new Color(0.9f, 0.9f, 0.9f);
         target.validColor = Valid;
-        target.painColor = PainMaterial.color;
+        target.painColor = painMaterial.color;
         target.limitColor = new Color(1f, 0.6f, 0f);
         target.FreezedValidColor = new Color(0.1f, 0.4f, 0.1f);
         Set(target, "inputSource_G", SteamVR_Input_Sources.LeftHand);
         Set(target, "inputSource_D", SteamVR_Input_Sources.RightHand);
         Set(target, "actionsSelection", Selection);
         Set(target, "m_sample", sampleMaterial);
-        Set(target, "m_painThreshold", PainMaterial);
+        Set(target, "m_painThreshold", painMaterial);
         foreach (string effect in new[] { "effect_D", "effect_G", "effect_Up", "effect_Down" })
         {
             GameObject fx = Child(effect, sample.transform, active: false);
@@ -223,9 +222,9 @@ public class Scene
         Avatar = Child("Avatar", null).AddComponent<Animator>();
         Avatar.gameObject.AddComponent<ModelController>();
 
-        QuitManager = Child("QuitManager", null).AddComponent<QuitManager>();
-        QuitManager.menuSceneIndex = 0;
-        QuitManager.BeforeApplicationQuit.AddListener(() => System.Console.WriteLine("BeforeApplicationQuit: the session's results are handed on."));
+        QuitManager quitManager = Child("QuitManager", null).AddComponent<QuitManager>();
+        quitManager.menuSceneIndex = 0;
+        quitManager.BeforeApplicationQuit.AddListener(() => System.Console.WriteLine("BeforeApplicationQuit: the session's results are handed on."));
 
         CreateScreen();
     }

@@ -163,11 +163,9 @@ namespace UnityEngine
                 else if (t.IsArray) f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
                 else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(t));
                 else if (typeof(UnityEventBase).IsAssignableFrom(t) && !t.IsAbstract) f.SetValue(c, Activator.CreateInstance(t, true));
-                else if (t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && IsOwnType(t)) f.SetValue(c, Activator.CreateInstance(t, true));
+                else if (t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly) f.SetValue(c, Activator.CreateInstance(t, true));
             }
         }
-
-        static bool IsOwnType(Type t) => t.Assembly != typeof(object).Assembly;
 
         // The fields Unity serializes: public ones not marked [NonSerialized], and [SerializeField]
         // ones; those of the engine's own base classes are not the script's.
@@ -241,12 +239,7 @@ namespace UnityEngine
                     foreach (object item in list) newList.Add(Remap(item, map));
                     return newList;
             }
-            Type t = value.GetType();
-            if (!t.IsClass || t == typeof(string) || !t.IsDefined(typeof(SerializableAttribute), false) || !IsOwnType(t)) return value;
-            object clone = Activator.CreateInstance(t, true);
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                f.SetValue(clone, Remap(f.GetValue(value), map));
-            return clone;
+            return value;
         }
 
         internal static void Destroy(Object obj)
