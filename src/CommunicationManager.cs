@@ -492,7 +492,7 @@ public class CommunicationManager : ScriptableObject
     /// <returns>Clone.</returns>
     public CommunicationManager Clone()
     {
-        // Deep-copies both settings through the copy constructor.
-        return new CommunicationManager(this);
+        // Deep-copies both settings through the copy initializor, on an instance Unity creates.
+        return CreateInstance(this);
     }
 }

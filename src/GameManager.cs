@@ -67,9 +67,14 @@ public class GameManager : MonoBehaviour
     // ADADADFF : panel
     // 165A78 : background
     // FFFFFF : border
+    // The scene's colours of the dial fills and the centre, which startSession restores.
+    private Color inclinaisonColor_D, inclinaisonColor_G, centerColor;
 
     void Start()
     {
+        inclinaisonColor_D = inclinaisonD.color;
+        inclinaisonColor_G = inclinaisonG.color;
+        centerColor = Center.material.color;
         clearDisplay();
         painThreshold_ID.SetActive(false);
         painThreshold_IG.SetActive(false);
@@ -124,6 +129,11 @@ public class GameManager : MonoBehaviour
 
         indicator_IR.GetComponent<Image>().color = inclinaisonIndicatorColor;
         indicator_IL.GetComponent<Image>().color = inclinaisonIndicatorColor;
+
+        // Undoes the finished colour of the dials and the tilt colour of the centre.
+        inclinaisonD.color = inclinaisonColor_D;
+        inclinaisonG.color = inclinaisonColor_G;
+        Center.material.color = centerColor;
     }
 
 

@@ -273,13 +273,15 @@ public class ObjectManager : MonoBehaviour
         LineRenderer_Bottom.positionCount = points;
 
         // Only the upper half is kept for Up and the lower half for Bottom, measured against eye
-        // height; the vertical renderers keep the nbPoints / 2 count set above rather than the
-        // filtered list length.
+        // height; as for the horizontal arcs, the renderer count then follows the filtered list.
         for (int i = 0; i < pos_Up.Length; ++i)
         {
             if (pos_Up[i].y >= cameraPosition.position.y + eyeOffset) { VerticalLinePositions_Up.Add(pos_Up[i]); }
             if (pos_Bottom[i].y <= cameraPosition.position.y + eyeOffset) { VerticalLinePositions_Bottom.Add(pos_Bottom[i]); }
         }
+
+        LineRenderer_Up.positionCount = VerticalLinePositions_Up.Count;
+        LineRenderer_Bottom.positionCount = VerticalLinePositions_Bottom.Count;
     }
 
     private void DrawVerticalCircle_Up()

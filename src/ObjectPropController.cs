@@ -34,6 +34,8 @@ public class ObjectPropController : MonoBehaviour
     [SerializeField] GameObject effect_Down;
 
     public UnityEvent SequenceModifier = new UnityEvent();
+    // A pain press is read in Update, where input is reliable, and handed to the next physics step.
+    private bool painPressed, painPressedThisStep;
     // Start is called before the first frame update
     void Start()
     {
@@ -44,6 +46,8 @@ public class ObjectPropController : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        if (Input.GetKeyDown(KeyCode.Backspace) || actionsSelection[inputSource_G].stateDown || actionsSelection[inputSource_D].stateDown)
+            painPressed = true;
         // The colour eases towards CurrentColor by the fraction speed each frame; with speed 0.1
         // each step covers a tenth of the remaining gap.
         if (this.GetComponent<MeshRenderer>().material.color != CurrentColor)
@@ -135,11 +139,17 @@ public class ObjectPropController : MonoBehaviour
         SequenceModifier.Invoke();
     }
 
-    void OnTriggerStay(Collider other) // Sent each frame where another object is within a trigger collider attached to this object.
+    void FixedUpdate()
+    {
+        painPressedThisStep = painPressed;
+        painPressed = false;
+    }
+
+    void OnTriggerStay(Collider other) // Sent each physics step where another object is within a trigger collider attached to this object.
     {
         // The pain mark can come from Backspace or either controller's selection action while the
-        // head is inside this target.
-        if (Input.GetKeyDown(KeyCode.Backspace) || actionsSelection[inputSource_G].stateDown || actionsSelection[inputSource_D].stateDown)
+        // head is inside this target, pressed since the step before.
+        if (painPressedThisStep)
         {
             switch (Variables.StageID)
             {

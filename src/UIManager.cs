@@ -20,6 +20,7 @@ public class UIManager : MonoBehaviour {
     [SerializeField] private Button CalibrationPopUpButton;
     [SerializeField] private Button CalibrerButton;
     private bool popupIsShown;
+    private Coroutine feedbackTimer;
 
     [Header("Maximum amplitudes")]
     [SerializeField] private Text MA_Flexion;
@@ -95,9 +96,9 @@ public class UIManager : MonoBehaviour {
             this.popupFeedback.SetActive(true);
         }
 
-        // Each call starts its own timer, so repeated calls within three seconds can hide the
-        // feedback earlier than three seconds after the latest one.
-        StartCoroutine(Wait(3f));
+        // Each call restarts the timer, so the feedback shows for three seconds after the latest one.
+        if (feedbackTimer != null) StopCoroutine(feedbackTimer);
+        feedbackTimer = StartCoroutine(Wait(3f));
     }
     /// <summary>
     /// Shows the calibration popup and tints its button, with popupIsShown tracking the state.

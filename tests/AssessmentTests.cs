@@ -32,7 +32,7 @@ public class AssessmentTests : IDisposable
     [Fact]
     public void A1_CalibrationAtStartAndOnEachCommand()
     {
-        Assert.All(Scene.Pools, p => Assert.Equal(180, p.transform.childCount));
+        Assert.Equal(new[] { 180, 180, 180, 181 }, Scene.Pools.Select(p => p.transform.childCount));
         Assert.True(new Vector3(0f, 1.8f, 1f) == Scene.Center.transform.position);
         Assert.True(new Vector3(0f, 1.8f, 1.5f) == GameObject.Find("CenterCanvas").transform.position);
 
@@ -43,7 +43,7 @@ public class AssessmentTests : IDisposable
             Assert.Equal("0.0", Value(report, "Maximum amplitude", "Rotation D"));
             Assert.Equal(0f, Quaternion.Angle(Quaternion.Euler(0f, 5f, 0f), Scene.ObjectManager.CalibratedHeadRotation), 3);
             Assert.Matches("popup hidden.*, feedback shown, Arreter hidden", report);
-            Assert.All(Scene.Pools, p => Assert.Equal(180, p.transform.childCount));
+            Assert.Equal(new[] { 180, 180, 180, 181 }, Scene.Pools.Select(p => p.transform.childCount));
             Assert.Contains("feedback shown", Run("wait 2.7"));
             Assert.Contains("feedback hidden", Run("wait 0.4"));
         }
@@ -122,6 +122,13 @@ public class AssessmentTests : IDisposable
         Assert.Contains("pain marker -20.0", report);
         report = Run("key Return", "head 0 0 15", "key Backspace");
         Assert.Contains("pain marker 15.0", report);
+
+        // At 100 frames a second every other frame has no physics step; the press falls in one.
+        Run("key Return", "click Commencer", "head 0 0 0", "click Calibrer");
+        Time.captureDeltaTime = 0.01f;
+        report = Run("click Commencer", "head 0 20 0", "key Backspace");
+        Assert.Equal("20.0", Value(report, "Pain threshold", "Rotation D"));
+        Assert.Contains("1 pain", report);
     }
 
     [Fact]
@@ -179,6 +186,11 @@ public class AssessmentTests : IDisposable
         report = Run("click Automatique", "key Return", "key Return", "key Return", "key Return", "key Return", "key Return");
         Assert.StartsWith("Step: Fin", report);
         Assert.EndsWith("end text | 1 end effect | avatar still", Headset(report).Trim());
+
+        // The next session's tilt dials and centre are back in the scene's colours.
+        Run("click Commencer", "click Commencer");
+        Assert.True(Color.white == Scene.Center.transform.GetChild(0).GetComponent<MeshRenderer>().material.color);
+        Assert.Contains("dial D 0.000 |", Run("key Return", "key Return", "key Return", "key Return"));
     }
 
     [Fact]

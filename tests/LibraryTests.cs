@@ -43,7 +43,13 @@ public class LibraryTests : IDisposable
         Assert.Null(manager.DeserializeInputSettings("{ not json"));
         Assert.Null(new CommunicationManager("[1, 2]").InputSettings);
 
-        CommunicationManager copy = manager.Clone();
+        StringWriter log = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(log);
+        CommunicationManager copy;
+        try { copy = manager.Clone(); }
+        finally { Console.SetOut(console); }
+        Assert.Equal("", log.ToString());
         Assert.True(copy.DebugMode);
         Assert.NotSame(manager.OutputSettings, copy.OutputSettings);
         Assert.Equal(output.ParameterManager.Parameters["result"], copy.OutputSettings.ParameterManager.Parameters["result"]);

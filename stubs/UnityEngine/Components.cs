@@ -130,7 +130,11 @@ namespace UnityEngine
 
     public class YieldInstruction { }
 
-    public sealed class Coroutine : YieldInstruction { internal Coroutine() { } }
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal readonly object routine;
+        internal Coroutine(object routine) { this.routine = routine; }
+    }
 
     public sealed class WaitForSeconds : YieldInstruction
     {

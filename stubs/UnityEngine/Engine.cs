@@ -20,6 +20,10 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
         static bool building, quitting;
         static int? sceneToLoad;
+        // Physics runs in steps of Unity's default fixed timestep, 0.02 s of game time: a frame
+        // shorter than that may have none, a longer one several.
+        const float FixedStep = 0.02f;
+        static float fixedTime;
 
         /// <summary>True once Application.Quit has ended the run.</summary>
         public static bool HasQuit { get; private set; }
@@ -35,7 +39,7 @@ namespace UnityEngine
             building = quitting = HasQuit = false;
             sceneToLoad = null;
             SceneManagement.SceneManager.activeIndex = 0;
-            Time.time = Time.deltaTime = Time.captureDeltaTime = 0f;
+            Time.time = Time.deltaTime = Time.captureDeltaTime = fixedTime = 0f;
             Time.frameCount = 0;
             Input.Clear();
         }
@@ -61,7 +65,7 @@ namespace UnityEngine
         /// <summary>Presses a key (a KeyCode's name, or such as "joystick button 7") for the next frame.</summary>
         public static void Press(string keyName) => Input.Press(keyName);
 
-        /// <summary>Runs one frame: Start, trigger physics, Update, coroutines, then the frame's end.</summary>
+        /// <summary>Runs one frame: Start, the fixed steps due (FixedUpdate, trigger physics), Update, coroutines, then the frame's end.</summary>
         public static void Frame()
         {
             if (HasQuit) return;
@@ -71,7 +75,13 @@ namespace UnityEngine
 
             foreach (MonoBehaviour b in Scripts())
                 if (b.live && !b.started) { b.started = true; Send(b, "Start"); }
-            Physics();
+            while (fixedTime + FixedStep <= Time.time + 1e-4f)
+            {
+                fixedTime += FixedStep;
+                foreach (MonoBehaviour b in Scripts())
+                    if (b.live && b.started) Send(b, "FixedUpdate");
+                Physics();
+            }
             foreach (MonoBehaviour b in Scripts())
                 if (b.live && b.started) Send(b, "Update");
             foreach (Routine r in routines.ToArray())
@@ -330,8 +340,10 @@ namespace UnityEngine
             Routine r = new Routine { owner = owner, body = body };
             routines.Add(r);
             Step(r);
-            return new Coroutine();
+            return new Coroutine(r);
         }
+
+        internal static void StopCoroutine(object routine) => routines.Remove((Routine)routine);
 
         static void Step(Routine r)
         {
@@ -340,7 +352,7 @@ namespace UnityEngine
             r.time = r.body.Current is WaitForSeconds wait ? Time.time + wait.seconds : 0f;
         }
 
-        // Each frame, every pair of colliders of active objects in which one is a trigger and one
+        // Each fixed step, every pair of colliders of active objects in which one is a trigger and one
         // belongs to a Rigidbody, and whose boxes overlap, gets OnTriggerEnter, then OnTriggerStay
         // while they overlap, then OnTriggerExit when they part or neither is a trigger any more.
         // A pair one of whose objects is deactivated or destroyed is dropped without a message, as

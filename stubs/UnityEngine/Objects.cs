@@ -133,11 +133,27 @@ namespace UnityEngine
             Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
             return null;
         }
+
+        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutine(routine.routine);
     }
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject => Activator.CreateInstance<T>();
+        [ThreadStatic] static bool creating;
+
+        // As in Unity, one made with new rather than CreateInstance gets a warning.
+        public ScriptableObject()
+        {
+            if (!creating) Debug.LogWarning(GetType().Name + " must be instantiated using the ScriptableObject.CreateInstance method instead of new " + GetType().Name + ".");
+            creating = false;
+        }
+
+        public static T CreateInstance<T>() where T : ScriptableObject
+        {
+            creating = true;
+            try { return Activator.CreateInstance<T>(); }
+            finally { creating = false; }
+        }
     }
 
     public enum Space { World, Self }
