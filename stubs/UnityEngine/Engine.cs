@@ -65,7 +65,8 @@ namespace UnityEngine
         /// <summary>Presses a key (a KeyCode's name, or such as "joystick button 7") for the next frame.</summary>
         public static void Press(string keyName) => Input.Press(keyName);
 
-        /// <summary>Runs one frame: Start, the fixed steps due (FixedUpdate, trigger physics), Update, coroutines, then the frame's end.</summary>
+        /// <summary>Runs one frame: Start, the fixed steps due (FixedUpdate, trigger physics), Update,
+        /// coroutines, then the frame's end.</summary>
         public static void Frame()
         {
             if (HasQuit) return;
@@ -352,8 +353,8 @@ namespace UnityEngine
             r.time = r.body.Current is WaitForSeconds wait ? Time.time + wait.seconds : 0f;
         }
 
-        // Each fixed step, every pair of colliders of active objects in which one is a trigger and one
-        // belongs to a Rigidbody, and whose boxes overlap, gets OnTriggerEnter, then OnTriggerStay
+        // Each fixed step, every pair of colliders of active objects in which one is a trigger and
+        // one belongs to a Rigidbody, and whose boxes overlap, gets OnTriggerEnter, then OnTriggerStay
         // while they overlap, then OnTriggerExit when they part or neither is a trigger any more.
         // A pair one of whose objects is deactivated or destroyed is dropped without a message, as
         // Unity does.

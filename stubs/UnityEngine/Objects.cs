@@ -145,7 +145,6 @@ namespace UnityEngine
         public ScriptableObject()
         {
             if (!creating) Debug.LogWarning(GetType().Name + " must be instantiated using the ScriptableObject.CreateInstance method instead of new " + GetType().Name + ".");
-            creating = false;
         }
 
         public static T CreateInstance<T>() where T : ScriptableObject
