@@ -139,10 +139,10 @@ public class ObjectManager : MonoBehaviour
         // so a new calibration starts from zero.
         centerCanvas.transform.GetChild(1).GetChild(0).GetComponent<UnityEngine.UI.Image>().fillAmount = 0.0f;
         centerCanvas.transform.GetChild(1).GetChild(0).GetChild(0).gameObject.SetActive(false);
-        centerCanvas.transform.GetChild(1).GetChild(0).GetChild(0).transform.rotation = Quaternion.identity;
+        centerCanvas.transform.GetChild(1).GetChild(0).GetChild(0).rotation = Quaternion.identity;
         centerCanvas.transform.GetChild(2).GetChild(0).GetComponent<UnityEngine.UI.Image>().fillAmount = 0.0f;
         centerCanvas.transform.GetChild(2).GetChild(0).GetChild(0).gameObject.SetActive(false);
-        centerCanvas.transform.GetChild(2).GetChild(0).GetChild(0).transform.rotation = Quaternion.identity;
+        centerCanvas.transform.GetChild(2).GetChild(0).GetChild(0).rotation = Quaternion.identity;
         LineRenderer_L.gameObject.SetActive(false);
         LineRenderer_R.gameObject.SetActive(false);
         LineRenderer_Up.gameObject.SetActive(false);
@@ -325,7 +325,7 @@ public class ObjectManager : MonoBehaviour
             for (int i = 0; i < LineRenderer_L.positionCount; ++i)
             {
                 // Make sure that the rotation direction is correct //
-                Quaternion lookRot = Quaternion.LookRotation(cameraPosition.position - LineRenderer_L.GetPosition(i), new Vector3(0.0f, 1.0f, 0.0f));
+                Quaternion lookRot = Quaternion.LookRotation(cameraPosition.position - LineRenderer_L.GetPosition(i), Vector3.up);
                 GameObject o = Instantiate(sample, LineRenderer_L.GetPosition(i), lookRot);
                 Transform t = objectPool.transform.GetChild(0);
                 o.transform.SetParent(t);
@@ -336,7 +336,7 @@ public class ObjectManager : MonoBehaviour
             for (int i = 0; i < LineRenderer_R.positionCount; ++i)
             {
                 // Make sure that the rotation direction is correct //
-                Quaternion lookRot = Quaternion.LookRotation(cameraPosition.position - LineRenderer_R.GetPosition(i), new Vector3(0.0f, 1.0f, 0.0f));
+                Quaternion lookRot = Quaternion.LookRotation(cameraPosition.position - LineRenderer_R.GetPosition(i), Vector3.up);
                 GameObject o = Instantiate(sample, LineRenderer_R.GetPosition(i), lookRot);
                 Transform t = objectPool.transform.GetChild(1);
                 o.transform.SetParent(t);
@@ -347,7 +347,7 @@ public class ObjectManager : MonoBehaviour
             for(int i = 0; i < LineRenderer_Up.positionCount; ++i)
             {
                 // Make sure that the rotation direction is correct //
-                Quaternion lookRot = Quaternion.LookRotation(cameraPosition.position - LineRenderer_Up.GetPosition(i), new Vector3(0.0f, 1.0f, 0.0f));
+                Quaternion lookRot = Quaternion.LookRotation(cameraPosition.position - LineRenderer_Up.GetPosition(i), Vector3.up);
                 GameObject o = Instantiate(sample, LineRenderer_Up.GetPosition(i), lookRot);
                 Transform t = objectPool.transform.GetChild(2);
                 o.transform.SetParent(t);
@@ -358,9 +358,9 @@ public class ObjectManager : MonoBehaviour
             for (int i = 0; i < LineRenderer_Bottom.positionCount; ++i)
             {
                 // Make sure that the rotation direction is correct //
-                Quaternion lookRot = Quaternion.LookRotation(cameraPosition.position - LineRenderer_Bottom.GetPosition(i), new Vector3(0.0f, 1.0f, 0.0f));
+                Quaternion lookRot = Quaternion.LookRotation(cameraPosition.position - LineRenderer_Bottom.GetPosition(i), Vector3.up);
                 GameObject o = Instantiate(sample, LineRenderer_Bottom.GetPosition(i), lookRot);
-                Transform t = objectPool.transform.GetChild(3).transform;
+                Transform t = objectPool.transform.GetChild(3);
                 o.transform.SetParent(t);
                 o.GetComponent<ObjectPropController>().BelongedPool = objectPool.transform.GetChild(3).gameObject;
             }
