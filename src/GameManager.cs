@@ -527,8 +527,8 @@ public class GameManager : MonoBehaviour
                     {
                         if (cameraTransform.rotation.eulerAngles.z < 180) 
                         { 
-                            Quaternion rotationD =  Quaternion.Euler(objectManager.CalibratedHeadRotation.eulerAngles.x, objectManager.CalibratedHeadRotation.eulerAngles.y, cameraTransform.rotation.eulerAngles.z);
-                            tmpAngleZ = Quaternion.Angle(objectManager.CalibratedHeadRotation, rotationD);
+                            Quaternion rotationG =  Quaternion.Euler(objectManager.CalibratedHeadRotation.eulerAngles.x, objectManager.CalibratedHeadRotation.eulerAngles.y, cameraTransform.rotation.eulerAngles.z);
+                            tmpAngleZ = Quaternion.Angle(objectManager.CalibratedHeadRotation, rotationG);
                         }
                         painThreshold_IG.SetActive(true);
                         painThreshold_IG.transform.eulerAngles = new Vector3(0, 0, tmpAngleZ);
@@ -538,8 +538,8 @@ public class GameManager : MonoBehaviour
                     {
                         if (cameraTransform.rotation.eulerAngles.z < 180) 
                         { 
-                            Quaternion rotationD =  Quaternion.Euler(objectManager.CalibratedHeadRotation.eulerAngles.x, objectManager.CalibratedHeadRotation.eulerAngles.y, cameraTransform.rotation.eulerAngles.z);
-                            tmpAngleZ = Quaternion.Angle(objectManager.CalibratedHeadRotation, rotationD);
+                            Quaternion rotationG =  Quaternion.Euler(objectManager.CalibratedHeadRotation.eulerAngles.x, objectManager.CalibratedHeadRotation.eulerAngles.y, cameraTransform.rotation.eulerAngles.z);
+                            tmpAngleZ = Quaternion.Angle(objectManager.CalibratedHeadRotation, rotationG);
                         }
                         painThreshold_IG.transform.eulerAngles = new Vector3(0, 0, tmpAngleZ);
                         if(Variables.Instance.PT_InclinaisonG == 0)

@@ -80,9 +80,9 @@ public class UIManager : MonoBehaviour {
         }
     }
 
-    IEnumerator Wait(float tmp)
+    IEnumerator Wait(float seconds)
     {
-        yield return new WaitForSeconds(tmp);
+        yield return new WaitForSeconds(seconds);
         this.popupFeedback.SetActive(false);
     }
     /// <summary>
