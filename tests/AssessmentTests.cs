@@ -85,7 +85,7 @@ public class AssessmentTests : IDisposable
     public void A5_TargetsTurnValidAndFreezeWhenTheStageIsLeft()
     {
         Run("click Automatique", "click Commencer", "head 0 30 0");
-        ObjectPropController[] targets = Scene.Pools[1].GetComponentsInChildren();
+        ObjectPropController[] targets = Scene.Pools[1].Targets();
         Predicate<ObjectPropController> playing = t => t.transform.GetChild(0).gameObject.activeSelf;
         ObjectPropController entered = targets.First(t => t.isAchieved && Math.Abs(t.transform.position.x - 0.5f) < 0.01f);
         Color easing = entered.GetComponent<MeshRenderer>().material.color;
@@ -101,8 +101,8 @@ public class AssessmentTests : IDisposable
         string report = Run("key Return");
         Assert.StartsWith("Step: Rotation G", report);
         Assert.Contains("path right (frozen): 32 targets, 32 reached", report);
-        Assert.All(Scene.Pools[1].GetComponentsInChildren(), t => Assert.True(!t.GetComponent<BoxCollider>().isTrigger && t.CurrentColor == t.FreezedValidColor));
-        Assert.DoesNotContain(Scene.Pools[0].GetComponentsInChildren(), t => t.isAchieved && t.transform.position.x > 0f);
+        Assert.All(Scene.Pools[1].Targets(), t => Assert.True(!t.GetComponent<BoxCollider>().isTrigger && t.CurrentColor == t.FreezedValidColor));
+        Assert.DoesNotContain(Scene.Pools[0].Targets(), t => t.isAchieved && t.transform.position.x > 0f);
     }
 
     [Fact]
@@ -111,7 +111,7 @@ public class AssessmentTests : IDisposable
         string report = Run("click Commencer", "head 0 20 0", "key Backspace", "head 0 40 0", "trigger");
         Assert.Equal("20.0", Value(report, "Pain threshold", "Rotation D"));
         Assert.Contains("path right: 180 targets, 42 reached, 1 pain", report);
-        ObjectPropController marked = Scene.Pools[1].GetComponentsInChildren().Single(t => t.isMarked);
+        ObjectPropController marked = Scene.Pools[1].Targets().Single(t => t.isMarked);
         Assert.StartsWith("PainThreshold", marked.GetComponent<MeshRenderer>().material.name);
 
         report = Run("click Automatique", "key Return", "head 8 -50 0", "key Backspace");
@@ -236,6 +236,6 @@ public class AssessmentTests : IDisposable
 
 static class PoolExtensions
 {
-    public static ObjectPropController[] GetComponentsInChildren(this GameObject pool) =>
+    public static ObjectPropController[] Targets(this GameObject pool) =>
         Enumerable.Range(0, pool.transform.childCount).Select(i => pool.transform.GetChild(i).GetComponent<ObjectPropController>()).ToArray();
 }
